@@ -25,6 +25,23 @@ namespace D2DEngine
         }
     }
 
+    public struct D2D1_RECT_F
+    {
+        public float left;
+        public float top;
+        public float right;
+        public float bottom;
+    }
+
+    public struct D2D1_STROKE_STYLE_PROPERTIES
+    {
+        public D2D1_DASH_STYLE dashStyle;
+    }
+
+    public enum D2D1_DASH_STYLE { D2D1_DASH_STYLE_SOLID = 0, D2D1_DASH_STYLE_DASH = 1 }
+
+    public enum D3D_DRIVER_TYPE { D3D_DRIVER_TYPE_HARDWARE = 1, D3D_DRIVER_TYPE_WARP = 5 }
+
     public struct D2D1_POINT_2F
     {
         public float x;
