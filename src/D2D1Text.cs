@@ -495,7 +495,7 @@ namespace D2DEngine
                 // drawing never sees a partly built layout.
                 lock (m_SyncRoot)
                 {
-                    if ((object)m_Layout != null)
+                    if ((object)m_Layout != null && Marshal.IsComObject(m_Layout))
                     {
                         // The previous layout is released before being replaced, so no other
                         // holder may keep using it.
@@ -603,12 +603,14 @@ namespace D2DEngine
             {
                 if (m_Format != null)
                 {
-                    Marshal.ReleaseComObject(m_Format);
+                    if (Marshal.IsComObject(m_Format))
+                        Marshal.ReleaseComObject(m_Format);
                     m_Format = null;
                 }
                 if (m_Layout != null)
                 {
-                    Marshal.ReleaseComObject(m_Layout);
+                    if (Marshal.IsComObject(m_Layout))
+                        Marshal.ReleaseComObject(m_Layout);
                     m_Layout = null;
                 }
                 if ((object)m_BackgroundBrush != null)

@@ -153,6 +153,24 @@ public class D2D1TextTests
     }
 
     [Fact]
+    public void SecondTextChangeLaysOutAgainAndDisposeReleases()
+    {
+        var dev = Device();
+        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 };
+        props.FillBrush = Brush(dev, Red);
+        var text = new D2D1Text(props, dev);
+        text.Text = "one";
+        text.Text = "two lines\nof text";
+        Assert.Equal(new GraphicsVector2(91, 49), text.GetDimensions());
+        text.Editing = true;
+        text.Draw(0, 0);
+        text.Dispose();
+        Drawn(dev).Clear();
+        text.Draw(0, 0);
+        Assert.Empty(Drawn(dev));
+    }
+
+    [Fact]
     public void ColourAndGeometryValues()
     {
         var c = D2D1_COLOR_F.FromColorF(new ColorF(0.1f, 0.2f, 0.3f, 0.4f));
