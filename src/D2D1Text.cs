@@ -290,12 +290,12 @@ namespace D2DEngine
                 if (m_Layout.HitTestPoint(v.X, v.Y, ref isTrail, ref isInside, ref m) == 0)
                 {
                     // The returned position is the caret index after adjustment: a hit past the
-                    // left edge of a leading hit, or past the midpoint of a trailing one, moves to
+                    // right edge of a leading hit, or past the midpoint of a trailing one, moves to
                     // the next character.
                     var pos = (int)m.textPosition;
                     if (!isTrail)
                     {
-                        if (v.X >= m.left)
+                        if (v.X > m.left + m.width)
                         {
                             pos += 1;
                         }

@@ -170,6 +170,32 @@ public class D2D1TextTests
         Assert.Empty(Drawn(dev));
     }
 
+    private static D2D1Text Caret(string value, int position)
+    {
+        var text = new D2D1Text(new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 }, Device());
+        text.Text = value;
+        text.SetSelection(position, 0);
+        return text;
+    }
+
+    [Fact]
+    public void MoveUpDownKeepsTheColumn()
+    {
+        var text = Caret("abcdef\nghijkl", 2);
+        text.MoveUpDown(false);
+        Assert.Equal(9, text.SelectionStart);
+        text.MoveUpDown(true);
+        Assert.Equal(2, text.SelectionStart);
+    }
+
+    [Fact]
+    public void MoveUpFromALongerLineStopsAtTheEndOfTheLineAbove()
+    {
+        var text = Caret("ab\nabcdefgh", 11);
+        text.MoveUpDown(true);
+        Assert.Equal(2, text.SelectionStart);
+    }
+
     [Fact]
     public void ColourAndGeometryValues()
     {
