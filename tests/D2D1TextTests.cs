@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using D2DEngine;
 using GraphicsEngine;
 using Xunit;
@@ -110,6 +112,29 @@ public class D2D1TextTests
         Assert.Equal(1f, drawn[3].Color.b);
         AssertPlace(drawn[4], 10, 26, 30, 27);
         Assert.Equal(1f, drawn[4].Color.g);
+    }
+
+    [Fact]
+    public void IgnoreOverhangPutsTheInkOnTheEdgeOfTheBoxFlippedForRightToLeft()
+    {
+        var dev = Device();
+        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100, IgnoreOverhang = true, VerticalAlign = GraphicsVerticalAlign.Bottom, ReadingDirection = GraphicsReadingDirection.RightToLeft };
+        props.FillBrush = Brush(dev, Red);
+        var text = new D2D1Text(props, dev);
+        text.Text = "ab";
+        text.Draw(0, 0);
+        AssertPlace(Drawn(dev)[1], 192, 84, 200, 100);
+    }
+
+    [Fact]
+    public void DispatcherInvokeWaitsOnItsOwnThreadAndBeginInvokeQueues()
+    {
+        int thread = Environment.CurrentManagedThreadId;
+        GraphicsDispatcher.Current.Invoke(state => thread = Environment.CurrentManagedThreadId);
+        Assert.NotEqual(Environment.CurrentManagedThreadId, thread);
+        var done = new ManualResetEventSlim();
+        GraphicsDispatcher.Current.BeginInvoke(state => done.Set());
+        Assert.True(done.Wait(5000));
     }
 
     [Fact]
