@@ -37,6 +37,15 @@ public class D2D1TextTests
         return b;
     }
 
+    private static D2D1Text Text(D2D1Device dev, ColorF fill, string value)
+    {
+        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 };
+        props.FillBrush = Brush(dev, fill);
+        var text = new D2D1Text(props, dev);
+        text.Text = value;
+        return text;
+    }
+
     private static void AssertPlace(StandInDrawing d, float left, float top, float right, float bottom)
     {
         Assert.Equal(new[] { left, top, right, bottom }, new[] { d.Place.left, d.Place.top, d.Place.right, d.Place.bottom });
@@ -141,10 +150,7 @@ public class D2D1TextTests
     public void EditingPaintsTheSelectionInTheInverseColourOrTheCaret()
     {
         var dev = Device();
-        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 };
-        props.FillBrush = Brush(dev, Red);
-        var text = new D2D1Text(props, dev);
-        text.Text = "abc\ndef";
+        var text = Text(dev, Red, "abc\ndef");
         text.Editing = true;
         text.SetSelection(1, 4);
         text.Draw(0, 0);
@@ -167,10 +173,7 @@ public class D2D1TextTests
     public void SelectionOfWhiteTextIsGrey()
     {
         var dev = Device();
-        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 };
-        props.FillBrush = Brush(dev, ColorF.White);
-        var text = new D2D1Text(props, dev);
-        text.Text = "abc";
+        var text = Text(dev, ColorF.White, "abc");
         text.Editing = true;
         text.SetSelection(0, 2);
         text.Draw(0, 0);
@@ -181,10 +184,7 @@ public class D2D1TextTests
     public void SecondTextChangeLaysOutAgainAndDisposeReleases()
     {
         var dev = Device();
-        var props = new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 };
-        props.FillBrush = Brush(dev, Red);
-        var text = new D2D1Text(props, dev);
-        text.Text = "one";
+        var text = Text(dev, Red, "one");
         text.Text = "two lines\nof text";
         Assert.Equal(new GraphicsVector2(91, 49), text.GetDimensions());
         text.Editing = true;
@@ -197,8 +197,7 @@ public class D2D1TextTests
 
     private static D2D1Text Caret(string value, int position)
     {
-        var text = new D2D1Text(new GraphicsTextProperties { FontSize = 20, Width = 200, Height = 100 }, Device());
-        text.Text = value;
+        var text = Text(Device(), Red, value);
         text.SetSelection(position, 0);
         return text;
     }
