@@ -1,9 +1,6 @@
 using System;
-using System.Linq;
-using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Microsoft.Win32.SafeHandles;
 using GraphicsEngine;
 
 namespace D2DEngine
