@@ -127,21 +127,6 @@ namespace D2DEngine
             D2D1Brush fillBrush = (D2D1Brush)m_Properties.FillBrush.GetResource();
             D2D1StrokeStyle strokeStyle = (D2D1StrokeStyle)m_Properties.StrokeStyle.GetResource();
 
-            D2D1Brush f = null;
-            D2D1Brush s = null;
-            D2D1StrokeStyle ss = null;
-            if ((object)strokeBrush != null)
-            {
-                s = strokeBrush;
-            }
-            if ((object)fillBrush != null)
-            {
-                f = fillBrush;
-            }
-            if ((object)strokeStyle != null)
-            {
-                ss = strokeStyle;
-            }
             var under = default(DWRITE_TEXT_DECORATION_FORMAT);
             var strike = default(DWRITE_TEXT_DECORATION_FORMAT);
             // Decorations start disabled (default struct) and are only filled in when the
@@ -149,7 +134,7 @@ namespace D2DEngine
             CreateDecorations(m_Properties, ref under, ref strike);
             // Null stroke or fill brushes are passed through as null, so the renderer must handle
             // a missing brush.
-            m_Renderer = new DWriteTextRenderer(m_Device.Factory, m_Device.D2Context, s, f, m_Properties.StrokeThickness, ss, under, strike);
+            m_Renderer = new DWriteTextRenderer(m_Device.Factory, m_Device.D2Context, strokeBrush, fillBrush, m_Properties.StrokeThickness, strokeStyle, under, strike);
         }
 
         internal static void CreateDecorations(GraphicsTextPropertiesBase t, ref DWRITE_TEXT_DECORATION_FORMAT underline, ref DWRITE_TEXT_DECORATION_FORMAT strikethrough)
