@@ -149,26 +149,26 @@ namespace D2DEngine
                     n.location = tp.Location;
                     if ((object)tp.FillBrush != null)
                     {
-                        D2D1Brush rj = (D2D1Brush)tp.FillBrush.GetResource();
-                        if ((object)rj != null)
+                        D2D1Brush brush = (D2D1Brush)tp.FillBrush.GetResource();
+                        if ((object)brush != null)
                         {
-                            n.fill = rj;
+                            n.fill = brush;
                         }
                     }
                     if ((object)tp.StrokeBrush != null)
                     {
-                        D2D1Brush rj = (D2D1Brush)tp.StrokeBrush.GetResource();
-                        if ((object)rj != null)
+                        D2D1Brush brush = (D2D1Brush)tp.StrokeBrush.GetResource();
+                        if ((object)brush != null)
                         {
-                            n.stroke = rj;
+                            n.stroke = brush;
                         }
                     }
                     if ((object)tp.StrokeStyle != null)
                     {
-                        D2D1StrokeStyle rj = (D2D1StrokeStyle)tp.StrokeStyle.GetResource();
-                        if ((object)rj != null)
+                        D2D1StrokeStyle style = (D2D1StrokeStyle)tp.StrokeStyle.GetResource();
+                        if ((object)style != null)
                         {
-                            n.style = rj;
+                            n.style = style;
                         }
                     }
                     // Entries with a location other than underline or strikethrough are built but
@@ -306,17 +306,17 @@ namespace D2DEngine
                 {
                     // At most 32 highlight rectangles are read; a selection spanning more runs or
                     // lines than that is reported as failing by DirectWrite and nothing is drawn.
-                    int m = 32;
-                    IntPtr met = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(DWRITE_HIT_TEST_METRICS)) * m);
+                    int maxCount = 32;
+                    IntPtr met = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(DWRITE_HIT_TEST_METRICS)) * maxCount);
                     try
                     {
-                        uint x1 = default(uint);
-                        if (t.HitTestTextRange((uint)start, (uint)length, x, y, met, (uint)m, ref x1) == 0)
+                        uint actualCount = default(uint);
+                        if (t.HitTestTextRange((uint)start, (uint)length, x, y, met, (uint)maxCount, ref actualCount) == 0)
                         {
                             CreateSelectionResources();
                             // Each metrics entry is read from unmanaged memory at offset size × i,
                             // e.g. entry 3 starts three struct sizes past the buffer start.
-                            for (int i = 0; i <= (int)x1 - 1; i++)
+                            for (int i = 0; i < actualCount; i++)
                             {
                                 DWRITE_HIT_TEST_METRICS mp = (DWRITE_HIT_TEST_METRICS)Marshal.PtrToStructure(new IntPtr(met.ToInt64() + Marshal.SizeOf(typeof(DWRITE_HIT_TEST_METRICS)) * i), typeof(DWRITE_HIT_TEST_METRICS));
 
@@ -487,12 +487,12 @@ namespace D2DEngine
                     m_Renderer.SetLayout(n);
                     //Set the overhangs for recentering the layout
                     var o = new DWRITE_OVERHANG_METRICS();
-                    var g = m_Layout.GetOverhangMetrics(ref o);
+                    var hr = m_Layout.GetOverhangMetrics(ref o);
                     m_OverhangX = 0;
                     m_OverhangY = 0;
                     // Overhangs are reset to zero first, so a failed metrics query leaves the text
                     // unshifted.
-                    if (g == 0)
+                    if (hr == 0)
                     {
                         var align = m_Properties.TextAlign;
                         if (m_Properties.ReadingDirection == GraphicsReadingDirection.RightToLeft)
