@@ -201,7 +201,7 @@ namespace D2DEngine
                 // The highlight uses the inverse of the text colour so selected text stays
                 // readable; pure white or black inverses fall back to mid grey.
                 var color = ColorF.Invert(m_Properties.FillBrush.Color);
-                if (color == ColorF.White | color == ColorF.Black)
+                if (color == ColorF.White || color == ColorF.Black)
                     color = new ColorF(0.5f, 0.5f, 0.5f, 1);
                 bprop.Color = color;
                 m_BackgroundBrush = (D2D1Brush)m_Device.CreateBrush(bprop);
@@ -235,7 +235,7 @@ namespace D2DEngine
             {
                 var render = m_Renderer;
                 var l = m_Layout;
-                if ((object)render != null & (object)l != null)
+                if ((object)render != null && (object)l != null)
                 {
                     // The selection is painted before the glyphs so the highlight sits behind the
                     // text.
@@ -396,7 +396,7 @@ namespace D2DEngine
                     }
                     var p = HitTestPosition(new GraphicsVector2(x, y));
                     //This code is necessary to catch the last line position
-                    if (up && (p < start & p > 0))
+                    if (up && p < start && p > 0)
                     {
                         float y2 = 0;
                         // If the hit landed at the start of a line lower than the probe point,
@@ -461,7 +461,7 @@ namespace D2DEngine
                         // The font shrinks one point per pass until the text fits the box or the
                         // size reaches 2, e.g. 12 pt overflowing a box shrinks to 11, 10, and so
                         // on.
-                        if ((m.left + m.width > w | m.top + m.height > h) & size > 2)
+                        if ((m.left + m.width > w || m.top + m.height > h) && size > 2)
                         {
                             size -= 1;
                             n.SetFontSize(size, r);
