@@ -49,9 +49,6 @@ namespace D2DEngine
 
         public D2D1_POINT_2F(float xx, float yy)
         {
-            // A struct constructor must assign every field before use; clearing the whole value
-            // first satisfies that rule.
-            this = new D2D1_POINT_2F();
             x = xx;
             y = yy;
         }
