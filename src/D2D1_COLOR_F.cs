@@ -30,12 +30,12 @@ namespace D2DEngine
         /// </summary>
         public static D2D1_COLOR_F FromColorF(ColorF c)
         {
-            var r = new D2D1_COLOR_F();
-            r.r = c.R;
-            r.g = c.G;
-            r.b = c.B;
-            r.a = c.A;
-            return r;
+            var result = new D2D1_COLOR_F();
+            result.r = c.R;
+            result.g = c.G;
+            result.b = c.B;
+            result.a = c.A;
+            return result;
         }
     }
 }
