@@ -310,7 +310,7 @@ namespace D2DEngine
                     IntPtr met = Marshal.AllocCoTaskMem(Marshal.SizeOf(typeof(DWRITE_HIT_TEST_METRICS)) * maxCount);
                     try
                     {
-                        uint actualCount = default(uint);
+                        uint actualCount = 0;
                         if (t.HitTestTextRange((uint)start, (uint)length, x, y, met, (uint)maxCount, ref actualCount) == 0)
                         {
                             CreateSelectionResources();
